@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GenLib.Utils;
+using SQLite;
 using WeighbridgeModule.Model;
 
 namespace WeighbridgeModule.Repository
@@ -242,8 +243,8 @@ namespace WeighbridgeModule.Repository
             // non-empty value matches any part of either field.
             if( filter.ExactMatch )
             {
-                query = query.Where( item => item.TruckNumber.Equals( filter.TruckNumber, StringComparison.OrdinalIgnoreCase ) ||
-                                             item.TruckPlateNumber.Equals( filter.TruckNumber, StringComparison.OrdinalIgnoreCase ) );
+                query = query.Where( item => item.TruckNumber.ToUpper() == filter.TruckNumber.ToUpper() ||
+                                             item.TruckPlateNumber.ToUpper() == filter.TruckNumber.ToUpper() );
             }
             else if( !string.IsNullOrEmpty( filter.TruckNumber ) )
             {
