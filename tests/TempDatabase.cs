@@ -17,7 +17,7 @@ namespace WeighbridgeModule.Tests
             Assert.True( SQLiteDb.Init() );
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             SQLiteDb.Close();
             Directory.Delete( Program.AppDataPath, true );

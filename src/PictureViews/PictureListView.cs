@@ -280,8 +280,10 @@ namespace WeighbridgeModule.PictureViews
                 Logger.Info(LogSource, $"Saved '{photo.FileName}'.");
                 // The download time is saved only after the file has been fully written. On
                 // failure, only LastError is set, and that error stops automatic retries when the
-                // list is rebuilt.
+                // list is rebuilt. The sync is ended before saving, so the stored row is not left
+                // in progress.
                 photo.Sync.DownloadTimeUTC = System.DateTime.UtcNow;
+                photo.Sync.EndSync();
                 PhotoRepository.Save(photo);
             }
             catch (Exception ex)
