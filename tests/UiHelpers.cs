@@ -11,14 +11,14 @@ using Xunit;
 namespace WeighbridgeModule.Tests
 {
     /// <summary>
-    /// Pumps the window messages of the test's thread, as Application.Run would.
+    /// Pumps the window messages of the test's thread, as Application.Run would, and answers the
+    /// modal windows that a test opens.
     /// </summary>
     static class Ui
     {
         public static void WaitFor( Func<bool> done )
         {
             var until = DateTime.Now.AddSeconds( 20 );
-            SynchronizationContext.SetSynchronizationContext( new WindowsFormsSynchronizationContext() );
             while( !done() )
             {
                 Assert.True( DateTime.Now < until, "timed out" );
