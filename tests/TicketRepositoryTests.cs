@@ -161,13 +161,14 @@ namespace WeighbridgeModule.Tests
             TicketRepository.AddTicket( new Ticket { TicketNumber = "err", TruckNumber = "A", Sync = new SyncInfo { LastError = "no id", IsNewlyCreated = true } } );
             TicketRepository.AddTicket( new Ticket { TicketNumber = "mod", TruckNumber = "A", Sync = new SyncInfo { IsNewlyCreated = true } } );
             TicketRepository.AddTicket( new Ticket { TicketNumber = "kept", TruckNumber = "tr1", TruckPlateNumber = "P1", CustomerNumber = 3, CustomerName = "Acme" } );
+            TicketRepository.AddTicket( new Ticket { TicketNumber = "no truck", TruckNumber = "X" } );
             int keptSyncId = TicketRepository.GetTicketWithSyncStatus( "kept" ).SyncInfoId;
             var stamp = new DateTime( 2026, 5, 1 );
 
             Ticket Server( string number ) => new Ticket { TicketNumber = number, TruckNumber = "TR1", IdFromServer = "S-" + number, RouteSumId = "R", BookingNum = "120.3", UpdateTimeStamp = stamp, CustomerNumber = 3 };
-            var result = TicketRepository.SaveAndMergeDownloadedTickets( new List<Ticket> { Server( "err" ), Server( "mod" ), Server( "kept" ), Server( "new" ) } );
+            var result = TicketRepository.SaveAndMergeDownloadedTickets( new List<Ticket> { Server( "err" ), Server( "mod" ), Server( "kept" ), new Ticket { TicketNumber = "no truck" }, Server( "new" ) } );
 
-            Assert.Equal( 4, result.Count );
+            Assert.Equal( 5, result.Count );
             var err = TicketRepository.GetTicketDetails( "err" );
             Assert.Equal( new[] { "S-err", "R", "120.3", "A" }, new[] { err.IdFromServer, err.RouteSumId, err.BookingNum, err.TruckNumber } );
             Assert.Equal( SyncStatus.Synced, err.SyncStatus );
@@ -178,6 +179,7 @@ namespace WeighbridgeModule.Tests
             var kept = TicketRepository.GetTicketWithSyncStatus( "kept" );
             Assert.Equal( new[] { "S-kept", "TR1", "P1", "Acme" }, new[] { kept.IdFromServer, kept.TruckNumber, kept.TruckPlateNumber, kept.CustomerName } );
             Assert.Equal( keptSyncId, kept.SyncInfoId );
+            Assert.Null( TicketRepository.GetTicketWithSyncStatus( "no truck" ).TruckNumber );
             Assert.NotNull( TicketRepository.GetTicketWithSyncStatus( "new" ) );
             Assert.Equal( stamp, TicketRepository.GetMostRecentUpdatedTime() );
         }

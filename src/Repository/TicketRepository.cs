@@ -418,8 +418,7 @@ namespace WeighbridgeModule.Repository
                             newTicket.CustomerAddress = localTicket.CustomerAddress;
                         }
 
-                        // Throws if the downloaded ticket has no truck number.
-                        if( newTicket.TruckNumber.Equals( localTicket.TruckNumber, StringComparison.OrdinalIgnoreCase ) &&
+                        if( string.Equals( newTicket.TruckNumber, localTicket.TruckNumber, StringComparison.OrdinalIgnoreCase ) &&
                             !string.IsNullOrEmpty( localTicket.TruckPlateNumber ) )
                         {
                             newTicket.TruckPlateNumber = localTicket.TruckPlateNumber;
