@@ -38,7 +38,7 @@ namespace WeighbridgeModule.PictureViews
             // A photo whose download failed has no file, and shows an empty window.
             string filepath = Path.Combine(ViewModel.Session.AttachmentFileFolder, photo.FileName);
             if (File.Exists(filepath))
-                pictureBox.Image = Image.FromFile(filepath);
+                pictureBox.Image = Image.FromStream(new MemoryStream(File.ReadAllBytes(filepath)));
         }
     }
 }

@@ -103,7 +103,9 @@ namespace WeighbridgeModule.PictureViews
             // The tile size is set to 120x100 in the designer, so the thumbnails come out at
             // 110x90, leaving a 10-pixel margin inside each tile.
             imgList.ImageSize = new System.Drawing.Size(listPictures.TileSize.Width - 10, listPictures.TileSize.Height - 10);
+            var oldImgList = listPictures.LargeImageList;
             listPictures.LargeImageList = imgList;
+            oldImgList?.Dispose();
 
             var downloadList = new List<Photo>();
 
@@ -182,7 +184,8 @@ namespace WeighbridgeModule.PictureViews
                 {
                     // The thumbnail is only read when no download is running, because the file may
                     // be partly written during a download.
-                    Image image = Image.FromFile(filepath);
+                    // Read through memory, so the file is not kept locked for a later download.
+                    Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(filepath)));
                     imageList.Images.Add(image);
                     imageIndex = imageList.Images.Count - 1;
                 }
