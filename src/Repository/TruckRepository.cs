@@ -11,11 +11,6 @@ namespace WeighbridgeModule.Repository
     {
         static readonly string LogSource = "TruckRepository";
 
-        /// <summary>
-        /// This field is never referenced in this class.
-        /// </summary>
-        static object _truckTableLocker = new object();
-
         public static void SaveTruck( Truck item )
         {
             if( item == null )
